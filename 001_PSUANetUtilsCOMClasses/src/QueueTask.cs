@@ -1,6 +1,5 @@
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using Hydra.Sdk.Backend.Request;
 using NdkCoreApiLib;
 
 namespace PSUANetUtils.COM.Classes

@@ -1,5 +1,4 @@
 using Hydra.Sdk.Backend.Response;
-using Hydra.Sdk.Backend.Response.VpnManagement;
 
 namespace PSUANetUtils.COM.Classes
 {

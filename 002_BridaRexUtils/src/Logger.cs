@@ -185,7 +185,7 @@ namespace BridaRex.Utils
                             }, false);
 
                             sb = String.Format("key: {0} value: {1}", key, value);
-                            uint threadId = BridaRex.NativeUtils.NativeMethods.GetCurrentThreadId();
+                            uint threadId = BridaRex.Utils.NativeUtils.NativeMethods.GetCurrentThreadId();
                             string sFormat = String.Format("[PID: {0}; TID: {1}] '{2}' ------DEBUG INFO------ Area: '{3}', TraceLevel:'{4}' File: '{5}', Function: '{6}', Line: '{7}' \n",
                                                  Process.GetCurrentProcess().Id, threadId, sb, area, level.ToString(), fileName, sf.GetMethod().Name, sf.GetFileLineNumber());
 
@@ -328,7 +328,7 @@ namespace BridaRex.Utils
                     else
                         sb = trace;
 
-                    uint threadId = BridaRex.NativeUtils.NativeMethods.GetCurrentThreadId();
+                    uint threadId = BridaRex.Utils.NativeUtils.NativeMethods.GetCurrentThreadId();
                     string sFormat = String.Format("[PID: {0}; TID: {1}] '{2}' ------DEBUG INFO------ Area: '{3}', TraceLevel:'{4}' File: '{5}', Function: '{6}', Line: '{7}' \n",
                                          Process.GetCurrentProcess().Id, threadId, sb, area, level.ToString(), fileName, sf.GetMethod().Name, sf.GetFileLineNumber());
 
