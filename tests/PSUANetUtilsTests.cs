@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Threading.Tasks;
 using NdkCoreApiLib;
 using PSUANetUtils.COM.Classes;
@@ -24,6 +26,14 @@ namespace BridaRex.Tests
             Assert.Equal(new object[] { listeners, parameters }, seen);
 
             await new QueueTask(null, listeners, parameters).Run();
+        }
+
+        [Fact]
+        public void ChangePermissionsMakesTheLogFolder()
+        {
+            LogFolder.ChangePermissions();
+            string common = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            Assert.Contains(Directory.GetDirectories(common), folder => Directory.Exists(Path.Combine(folder, "logs")));
         }
     }
 }
