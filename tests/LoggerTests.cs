@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using BridaRex.HomeCommon.Model;
 using BridaRex.Utils;
@@ -26,7 +25,6 @@ namespace BridaRex.Tests
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(installPath))
             {
                 key.SetValue(RegistryKeys.Debug, "fl:Warning|sp:" + folder);
-                key.Flush();
             }
         }
 
@@ -34,8 +32,7 @@ namespace BridaRex.Tests
         {
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(installPath))
             {
-                key.DeleteValue(RegistryKeys.Debug);
-                key.Flush();
+                key.DeleteValue(RegistryKeys.Debug, false);
             }
             Directory.Delete(folder, true);
         }
@@ -74,8 +71,7 @@ namespace BridaRex.Tests
             Assert.Contains("Function: 'TraceMessagesAndMap'", trace);
             Assert.DoesNotContain("Dropped", trace);
             Assert.Contains("'key: color value: red' ------DEBUG INFO------ Area: 'GENERIC_AREA', TraceLevel:'Error'", trace);
-            // A Logger that another test makes meanwhile in this process may add a file of its own.
-            string log = string.Concat(Directory.GetFiles(folder, "*.log").Select(File.ReadAllText));
+            string log = File.ReadAllText(Assert.Single(Directory.GetFiles(folder, "*.log")));
             Assert.Contains("'Disk C low'", log);
             Assert.Contains("'Flushed'", log);
             Assert.DoesNotContain("key: color", log);

@@ -89,7 +89,7 @@ namespace BridaRex.Tests
                 }
                 finally
                 {
-                    key.DeleteValue("svcVersion");
+                    key.DeleteValue("svcVersion", false);
                 }
             }
         }
@@ -112,8 +112,8 @@ namespace BridaRex.Tests
                 }
                 finally
                 {
-                    key.DeleteValue("Version");
-                    key.DeleteValue("Release");
+                    key.DeleteValue("Version", false);
+                    key.DeleteValue("Release", false);
                 }
             }
         }
