@@ -95,7 +95,7 @@ namespace BridaRex.Utils
         private void SetAppCtx (INDKApplicationContext appCtx)
         {
             app = appCtx;
-            mInitialized = true;
+            mInitialized = appCtx != null;
         }
 
         #region Private
