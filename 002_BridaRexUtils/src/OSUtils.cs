@@ -171,7 +171,7 @@ namespace BridaRex.Utils
                             {
                                 // Returns directly, so this positive result is not written to the
                                 // cache.
-                                if (information.Count > 1)
+                                if (information.Count > 0)
                                     return true;
                             }
                         }
