@@ -115,8 +115,9 @@ namespace BridaRex.Utils
             }
             catch (Exception ex)
             {
-                // On an exception the partly filled clone is still returned.
+                // On an exception no partly filled clone is returned.
                 BridaRex.Utils.Logger.GetLogger().TraceMessage("GENERIC_AREA", Logger.LogLevel.Error, "Error cloning results: " + ex.Message.ToString());
+                clon = null;
             }
 
             return clon;
