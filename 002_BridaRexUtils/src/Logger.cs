@@ -278,10 +278,10 @@ namespace BridaRex.Utils
                 // mandatory options trace parse detail required.
                 try
                 {
-                    // If the text after "fl:" doesn't parse, TryParse still writes
-                    // default(LogLevel), which is Critical, to traceLevel. So an unknown value
-                    // narrows output to Critical, not back to Verbose.
-                    Enum.TryParse(option.Substring(3), true, out traceLevel);
+                    // If the text after "fl:" doesn't parse, traceLevel keeps its value.
+                    LogLevel level;
+                    if (Enum.TryParse(option.Substring(3), true, out level))
+                        traceLevel = level;
                 }
                 catch { }
             }
