@@ -75,16 +75,19 @@ namespace BridaRex.Utils
 
         // Singleton object
         private static Logger _log = null;
+        private static readonly object _logLock = new object();
 
         // Singleton Access.
         public static Logger GetLogger()
         {
-            // The check is not locked, so two threads racing on the first call can each build a
-            // Logger. Each one reads the registry and may open its own file.
-            if (_log == null)
-                return _log = new Logger();
-            else
-                return _log;
+            // Locked, so that only the first caller builds the Logger.
+            lock (_logLock)
+            {
+                if (_log == null)
+                    return _log = new Logger();
+                else
+                    return _log;
+            }
         }
 
         // Private variables 
