@@ -15,6 +15,7 @@ namespace BridaRex.Utils
     {
         #region Singleton
         static private NDKProxy NDKProxySingleton = new NDKProxy();
+        static private readonly object NDKProxyLock = new object();
 
         public NDKProxy() { }
 
@@ -52,9 +53,13 @@ namespace BridaRex.Utils
         /// </summary>
         static public NDKProxy getInstance (string catalog = "BridaRex.dat")
         {
-            // If initialization failed, every call retries it, since Initialized stays false.
-            if (!NDKProxySingleton.Initialized)
-                NDKProxySingleton.Initialize(catalog);
+            // If initialization failed, every call retries it, since Initialized stays false. The
+            // lock lets one caller at a time initialize.
+            lock (NDKProxyLock)
+            {
+                if (!NDKProxySingleton.Initialized)
+                    NDKProxySingleton.Initialize(catalog);
+            }
 
             return NDKProxySingleton;
         }
