@@ -346,17 +346,21 @@ namespace BridaRex.Utils
                     // write the message to a file if a File has been created and is open for writing.
                     if (writer != null)
                     {
-                        writer.WriteLine(sFormat);
-                        // Environment.TickCount wraps to a negative value after about 24.9 days of
-                        // uptime. Resetting tickcount when it is ahead of the clock keeps the
-                        // difference below from staying negative and never flushing.
-                        if (tickcount > Environment.TickCount) tickcount = Environment.TickCount;
-                        // The file is flushed only after more than 10000 ms have passed since
-                        // tickcount, and tickcount is never moved forward, so once that gap is
-                        // reached every later line flushes. Lines written before then stay
-                        // buffered because AutoFlush is off.
-                        if (Environment.TickCount - tickcount > 10000)
-                            writer.Flush();
+                        // Locked, since several threads may log at once.
+                        lock (writer)
+                        {
+                            writer.WriteLine(sFormat);
+                            // Environment.TickCount wraps to a negative value after about 24.9 days of
+                            // uptime. Resetting tickcount when it is ahead of the clock keeps the
+                            // difference below from staying negative and never flushing.
+                            if (tickcount > Environment.TickCount) tickcount = Environment.TickCount;
+                            // The file is flushed only after more than 10000 ms have passed since
+                            // tickcount, and tickcount is never moved forward, so once that gap is
+                            // reached every later line flushes. Lines written before then stay
+                            // buffered because AutoFlush is off.
+                            if (Environment.TickCount - tickcount > 10000)
+                                writer.Flush();
+                        }
                     }
                 }
                 catch (System.Exception) { }
