@@ -114,8 +114,7 @@ namespace BridaRex.Utils
         // Destructor
         ~Logger()
         {
-            // The finalizer is the only place the file is closed, so buffered lines reach disk
-            // only on a flush or at finalization.
+            // The file is closed here, or at process exit by the handler that ProcessOption adds.
             if (writer != null)
             {
                 try
@@ -302,6 +301,8 @@ namespace BridaRex.Utils
                     // A second "sp:" option replaces writer without closing the first stream.
                     writer = System.IO.File.CreateText(logPath);
                     writer.AutoFlush = false;
+                    // The finalizer may not run at process exit, so the file is closed then.
+                    AppDomain.CurrentDomain.ProcessExit += (sender, e) => { lock (writer) writer.Close(); };
                 }
                 catch { }
             }
