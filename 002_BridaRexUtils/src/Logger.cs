@@ -338,11 +338,11 @@ namespace BridaRex.Utils
 
                     // The format string ends in "\n" and the message may contain line breaks.
                     // Stripping both CR and LF keeps each entry on one line, and WriteLine adds
-                    // the single line ending for the file.
+                    // the single line ending for the trace and the file.
                     sFormat = sFormat.Replace("\n", "");
                     sFormat = sFormat.Replace("\r", "");
                     // Emit trace event
-                    System.Diagnostics.Trace.Write(sFormat);
+                    System.Diagnostics.Trace.WriteLine(sFormat);
 
                     // write the message to a file if a File has been created and is open for writing.
                     if (writer != null)
