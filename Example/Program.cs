@@ -26,7 +26,7 @@ namespace BridaRex.Example
         }
 
         /// <summary>
-        /// Called from Main, since TraceStringMap names the method two frames above it.
+        /// Copies a string map holding a list, prints the copy and traces the map.
         /// </summary>
         static void CopyAndTraceMap(NDKProxy proxy)
         {

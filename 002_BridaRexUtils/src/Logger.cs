@@ -157,10 +157,9 @@ namespace BridaRex.Utils
                 {
                     try
                     {
-                        // Frame 2 here skips TraceStringMap and its caller, unlike Trace, where
-                        // frame 2 is the caller of the wrapper. File and line only resolve when
-                        // debug symbols are present, otherwise they come back null and 0.
-                        StackTrace st = new StackTrace(new StackFrame(2, true));
+                        // Frame 1 here is the caller of TraceStringMap. File and line only resolve
+                        // when debug symbols are present, otherwise they come back null and 0.
+                        StackTrace st = new StackTrace(new StackFrame(1, true));
                         StackFrame sf = st.GetFrame(0);
                         string fileName = System.IO.Path.GetFileName(sf.GetFileName());
 
