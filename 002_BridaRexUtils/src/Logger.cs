@@ -208,7 +208,7 @@ namespace BridaRex.Utils
             RegistryKey key;
 
             // Only the 64-bit or the 32-bit install path is opened, chosen by the OS bitness and
-            // not by the process. The key is never disposed.
+            // not by the process.
             if (Environment.Is64BitOperatingSystem)   // Win 64 and 32 share Process architecture. there are two possible locations for the key if we are on a win 64 operating system.
                 key = Registry.LocalMachine.OpenSubKey(RegistryKeys.InstalationPath64, false);
             else
@@ -219,6 +219,7 @@ namespace BridaRex.Utils
                 // Only the value's existence matters here, and an empty value still turns logging
                 // on. ProcessDebugInfo then ignores it unless it is a string.
                 ret = (key.GetValue(RegistryKeys.Debug) != null);
+                key.Close();
             }
 
             return ret;
@@ -243,6 +244,7 @@ namespace BridaRex.Utils
             {
                 // key present, check options.
                 string value = key.GetValue(RegistryKeys.Debug) as string;
+                key.Close();
 
                 // Options are split on '|' and handled left to right, so a later "fl:" overrides
                 // an earlier one. Prefixes are not case sensitive, and unknown options are
