@@ -463,12 +463,14 @@ namespace BridaRex.Utils
                             {
                                 RegistryKey subKey = versionKey.OpenSubKey(subKeyName);
                                 version = (string)subKey.GetValue("Version", "");
+                                subKey.Close();
                                 if (version != "")
                                 {
                                     break;
                                 }
                             }
                         }
+                        versionKey.Close();
 
                         if (version != "")
                         {
