@@ -24,7 +24,7 @@ namespace BridaRex.Tests
             Directory.CreateDirectory(folder);
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(installPath))
             {
-                key.SetValue(RegistryKeys.Debug, "fl:Warning|sp:" + folder);
+                key.SetValue(RegistryKeys.Debug, "fl:Warning|fl:Debug|sp:" + folder);
             }
         }
 
@@ -68,7 +68,7 @@ namespace BridaRex.Tests
             AppDomain.Unload(domain);
 
             Assert.Contains("'Disk C low' ------DEBUG INFO------ Area: 'GENERIC_AREA', TraceLevel:'Warning' File: ", trace);
-            Assert.Contains("Function: 'TraceMessagesAndMap'", trace);
+            Assert.Matches(@"'Disk C low'.* Function: 'TraceMessagesAndMap'.*\n.*'key: color value: red'.* Function: 'TraceMessagesAndMap'", trace);
             Assert.DoesNotContain("Dropped", trace);
             Assert.Contains("'key: color value: red' ------DEBUG INFO------ Area: 'GENERIC_AREA', TraceLevel:'Error'", trace);
             string log = File.ReadAllText(Assert.Single(Directory.GetFiles(folder, "*.log")));

@@ -14,6 +14,7 @@ namespace BridaRex.Tests
         static void InitializeTwice()
         {
             AppDomain current = AppDomain.CurrentDomain;
+            current.SetData("unmanaged", NDKProxy.getInstanceFromManaged(new object(), null).Initialized);
             current.SetData("missing", NDKProxy.getInstance("missing.dat").Initialized);
             NDKProxy proxy = NDKProxy.getInstance("BridaRex.dat");
             current.SetData("initialized", proxy.Initialized);
@@ -26,12 +27,13 @@ namespace BridaRex.Tests
         public void GetInstanceRetriesUntilTheCatalogLoadsAndStartsTheServices()
         {
             AppDomain domain = Fresh.Run(InitializeTwice);
+            Assert.False((bool)domain.GetData("unmanaged"));
             Assert.False((bool)domain.GetData("missing"));
             Assert.True((bool)domain.GetData("initialized"));
             Assert.True((bool)domain.GetData("running"));
             Assert.True((bool)domain.GetData("list"));
             Assert.Null(domain.GetData("unknown"));
-            AppDomain.Unload(domain);
+            // The domain stays loaded, as Mono aborts when unloading one that made a COM wrapper.
         }
 
         [Fact]

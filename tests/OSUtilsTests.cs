@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using BridaRex.Utils;
 using Microsoft.Win32;
+using NdkApiLib;
 using Xunit;
 
 namespace BridaRex.Tests
@@ -46,6 +47,12 @@ namespace BridaRex.Tests
             Assert.True(OSUtils.IsRunningUnderVirtualMachine());
         }
 
+        static void AskWithoutTheAntitheft()
+        {
+            NDKProxy.getInstanceFromManaged(new NDKApplicationContextClass(), null);
+            AppDomain.CurrentDomain.SetData("laptop", OSUtils.IsLaptop());
+        }
+
         [Fact]
         public void IsLaptopAsksTheAntitheftForABatteryOnce()
         {
@@ -53,6 +60,9 @@ namespace BridaRex.Tests
             Write("class/power_supply/AC/type", "Mains");
             Write("class/power_supply/BAT0/type", "Battery");
             Assert.True(OSUtils.IsLaptop());
+            // Without the antitheft object, a single battery is found through WMI.
+            // The domain stays loaded, as Mono aborts when unloading one that made a COM wrapper.
+            Assert.True((bool)Fresh.Run(AskWithoutTheAntitheft).GetData("laptop"));
 
             Directory.Delete(Path.Combine(sys, "class/power_supply/BAT0"), true);
             Assert.True(OSUtils.IsLaptop());
