@@ -82,10 +82,10 @@ namespace BridaRex.Utils
         /// </summary>
         public static bool IsRunningUnderVirtualMachine()
         {
-            Nullable<bool> compsys = CfgStore.getValue(ConsoleConfigIds.CONFIG_IDS.IS_VIRTUALMACHINE) as Nullable<bool>;
+            Nullable<bool> isVirtualMachine = CfgStore.getValue(ConsoleConfigIds.CONFIG_IDS.IS_VIRTUALMACHINE) as Nullable<bool>;
             bool returnValue = false;
 
-            if (!compsys.HasValue)
+            if (!isVirtualMachine.HasValue)
             {
                 try
                 {
@@ -117,7 +117,7 @@ namespace BridaRex.Utils
                     BridaRex.Utils.Logger.GetLogger().TraceMessage("GLOBAL_MODEL_DATA", Logger.LogLevel.Error, "Error getting Win32_ComputerSystem info. Exception <{0}>. HRESULT {1}", e.ToString(), Marshal.GetHRForException(e));
                 }
             }
-            else returnValue = compsys.Value;
+            else returnValue = isVirtualMachine.Value;
             return returnValue;
         }
 
@@ -151,11 +151,11 @@ namespace BridaRex.Utils
                                 ushort[] ushChassisTypes = obj["ChassisTypes"] as ushort[];
                                 if (ushChassisTypes != null)
                                 {
-                                    foreach (ushort type2 in ushChassisTypes)
+                                    foreach (ushort chassisType in ushChassisTypes)
                                     {
                                         // Chassis types 9 and 10 are the laptop and notebook
                                         // values of the SMBIOS chassis type list.
-                                        if (type2 == 9 || type2 == 10)
+                                        if (chassisType == 9 || chassisType == 10)
                                             returnValue = true;
                                     }
                                 }
