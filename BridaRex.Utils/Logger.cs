@@ -167,7 +167,7 @@ namespace BridaRex.Utils
                         int count = mapData.Count;
                         for (int i = 0; i < count; i++)
                         {
-                            string sb;
+                            string message;
 
                             string value = null;
                             // Each COM read is wrapped so that a failed GetElementAt or GetKeyAt
@@ -185,10 +185,10 @@ namespace BridaRex.Utils
                                 key = mapData.GetKeyAt(i).ToString();
                             }, false);
 
-                            sb = String.Format("key: {0} value: {1}", key, value);
+                            message = String.Format("key: {0} value: {1}", key, value);
                             uint threadId = BridaRex.Utils.NativeUtils.NativeMethods.GetCurrentThreadId();
                             string sFormat = String.Format("[PID: {0}; TID: {1}] '{2}' ------DEBUG INFO------ Area: '{3}', TraceLevel:'{4}' File: '{5}', Function: '{6}', Line: '{7}' \n",
-                                                 Process.GetCurrentProcess().Id, threadId, sb, area, level.ToString(), fileName, sf.GetMethod().Name, sf.GetFileLineNumber());
+                                                 Process.GetCurrentProcess().Id, threadId, message, area, level.ToString(), fileName, sf.GetMethod().Name, sf.GetFileLineNumber());
 
                             // Map lines go only to the debug trace, never to the log file, and
                             // their line breaks are kept.
@@ -324,18 +324,18 @@ namespace BridaRex.Utils
                     StackFrame sf = st.GetFrame(0);
                     string fileName = System.IO.Path.GetFileName(sf.GetFileName());
                     
-                    string sb;
+                    string message;
                     // Without arguments the text is used as is, so braces in a plain message don't
                     // throw. With arguments, a bad format makes String.Format throw, the catch
                     // swallows it and the entry is lost.
                     if (_params.Length != 0)
-                        sb = String.Format(trace, _params);
+                        message = String.Format(trace, _params);
                     else
-                        sb = trace;
+                        message = trace;
 
                     uint threadId = BridaRex.Utils.NativeUtils.NativeMethods.GetCurrentThreadId();
                     string sFormat = String.Format("[PID: {0}; TID: {1}] '{2}' ------DEBUG INFO------ Area: '{3}', TraceLevel:'{4}' File: '{5}', Function: '{6}', Line: '{7}' \n",
-                                         Process.GetCurrentProcess().Id, threadId, sb, area, level.ToString(), fileName, sf.GetMethod().Name, sf.GetFileLineNumber());
+                                         Process.GetCurrentProcess().Id, threadId, message, area, level.ToString(), fileName, sf.GetMethod().Name, sf.GetFileLineNumber());
 
                     // The format string ends in "\n" and the message may contain line breaks.
                     // Stripping both CR and LF keeps each entry on one line, and WriteLine adds
