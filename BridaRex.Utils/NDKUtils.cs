@@ -135,9 +135,9 @@ namespace BridaRex.Utils
                 IntPtr IUnknown = Marshal.GetIUnknownForObject(managed);
                 if (IUnknown != IntPtr.Zero)
                 {
-                    Guid CLSID_IID = typeof(INDKApplicationContext).GUID;
+                    Guid iid = typeof(INDKApplicationContext).GUID;
                     IntPtr ptr = IntPtr.Zero;
-                    int hr = Marshal.QueryInterface(IUnknown, ref CLSID_IID, out ptr);
+                    int hr = Marshal.QueryInterface(IUnknown, ref iid, out ptr);
 
                     if (ptr != IntPtr.Zero)
                     {
